@@ -1,0 +1,59 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace dalrador
+{
+	[XamlCompilation(XamlCompilationOptions.Compiled)]
+	public partial class Login : ContentPage
+	{
+
+		public Login()
+		{
+			InitializeComponent();
+			
+			if (!Application.Current.Properties.ContainsKey("Usr")) {
+				Application.Current.Properties ["Usr"] = 0;
+			} 
+			Entry_Mobile.Text = "";
+			Entry_PassWord.Text = "";
+		}
+
+		void Proc_ForgotPassword(Object sender, EventArgs e)
+		{
+			if (Entry_Mobile.Text.Trim().Length == 0 || Entry_Mobile.Text.Trim().Length < 10  || Entry_Mobile.Text.Trim().Length > 10)			
+			{
+				DisplayAlert ("Bravobex Testing", "Invalid Mobile Number...", "Ok", " ");
+				return;
+			}		
+			var Res = DependencyService.Get<ISendSMS>().ForgotSMS("bravobex", "SMS_PASSWORD", "VARUGT", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is 654321");
+			DisplayAlert ("Bravobex Testing", Res.ToString ().Trim (), "Ok", " ");
+
+		}
+		void Proc_SignIn(Object sender, EventArgs e)
+		{
+			if (!Application.Current.Properties.ContainsKey("Usr")) {
+				Application.Current.Properties ["Usr"] = 0;
+			} 
+			if (DependencyService.Get<ISendSMS>().ValidUsr("bravobex",Entry_Mobile.Text.Trim(), Entry_PassWord.Text.Trim()).ToString().Trim() == "Done") 
+			{
+				Application.Current.Properties ["Usr"] = Entry_Mobile.Text.Trim(); 
+				
+				Application.Current.SavePropertiesAsync();
+
+				TestingResult TestPage = new TestingResult ();
+				Navigation.PushAsync (TestPage);
+			} 
+			else 
+			{
+				DisplayAlert ("Bravobex Testing", "InValid User...", "OK");
+			}
+		}
+		void Proc_NewUser(Object sender, EventArgs e)
+		{
+			ActivateUsr ActUsr = new ActivateUsr();
+			Navigation.PushAsync (ActUsr);
+
+		}
+	}
+}

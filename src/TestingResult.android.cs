@@ -1,0 +1,70 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace dalrador
+{
+[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class TestingResult : ContentPage
+	{
+		public TestingResult ()
+		{
+			InitializeComponent ();
+		}
+
+        void Entry_TextChanged(object sender, TextChangedEventArgs e)
+        {
+           
+        }
+
+        void Proc_Logout(object sender, EventArgs e)
+        {
+            Navigation.PopToRootAsync();
+        }
+
+        void Proc_Result(object sender, EventArgs e)
+        {
+            try
+            {
+                string Result = "";
+
+                string TokenNumber = "0";
+
+                int Tno;
+
+
+                for (int I = 0; I < Entry_TokenNo.Text.ToString().Trim().Length; I++)
+                {
+                    if (int.TryParse(Entry_TokenNo.Text.ToString().Substring(I, 1), out Tno))
+                    {
+                        Result = Entry_TokenNo.Text.ToString().Substring(0, I);
+                        TokenNumber = Entry_TokenNo.Text.ToString().Substring(I, Entry_TokenNo.Text.ToString().Length - I);
+                        I = Entry_TokenNo.Text.ToString().Trim().Length;
+                    }
+
+                }
+
+                string MobileNo = "";
+
+
+                if (Application.Current.Properties.ContainsKey("Usr"))
+                {
+                    MobileNo = Application.Current.Properties["Usr"] as string;
+                }
+
+                string Results = DependencyService.Get<ISendSMS>().OTPResult("SMS_USERNAME", MobileNo.ToString(), Result.ToString(), TokenNumber.ToString());
+
+
+                DisplayAlert("Bravobex Testing", Results.ToString(), "Ok", " ");
+
+                Label lbl = new Label();
+                lbl.SetBinding(Label.TextProperty, "Result");
+                lbl.BindingContext = new { Result = Results.ToString().Trim(), };
+            }
+            catch
+            {
+
+            }
+        }
+    }
+}

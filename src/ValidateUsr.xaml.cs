@@ -1,0 +1,53 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace dalrador
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ValidateUsr : ContentPage
+    {
+        public ValidateUsr()
+        {
+            InitializeComponent();
+        }
+        void Entry_TextChanged(object sender, TextChangedEventArgs e)
+        {
+        }
+        void Proc_UpdatePassWord(object sender, EventArgs e)
+        {
+            try
+            {
+                // Without a stored "Usr", an empty user name is sent.
+                string UserName = "";
+                if( Application.Current.Properties.ContainsKey("Usr"))
+                {
+                    UserName = Application.Current.Properties["Usr"] as string;
+                }
+                // The match ignores leading and trailing spaces, but the untrimmed text is what
+                // goes to the service.
+                if (Entry_PassWord.Text.ToString().Trim() != Entry_CPassWord.Text.ToString().Trim())
+                {
+                    DisplayAlert("Bravobex Testing", "Enter a Valid Password", "Ok", "Cancel");
+                    return;
+                }
+                string Status = DependencyService.Get<ISendSMS>().UpdatePwd("bravobex", UserName.ToString(), Entry_OTP.Text, Entry_PassWord.Text, Entry_CPassWord.Text);
+                // Success is recognised only by this exact reply, ignoring surrounding spaces; any
+                // other reply is shown and the page stays open.
+                if (Status.ToString().Trim()=="Password Updated...")
+                {
+                    DisplayAlert("Bravobex Testing", Status.ToString(),"Ok", " ");
+                    Navigation.PopToRootAsync();
+                }
+                else
+                {
+                    DisplayAlert("Bravobex Testing", Status.ToString(), "Ok", " ");
+                }
+            }
+            catch (Exception EX)
+            {
+                DisplayAlert("Bravobex Testing", EX.ToString(), "Ok", " ");
+            }
+        }
+    }
+}
