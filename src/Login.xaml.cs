@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace dalrador
 {
-	[XamlCompilation(XamlCompilationOptions.Compiled)]
+	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Login : ContentPage
 	{
 
