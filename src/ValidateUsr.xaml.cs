@@ -24,14 +24,12 @@ namespace dalrador
                 {
                     UserName = Application.Current.Properties["Usr"] as string;
                 }
-                // The match ignores leading and trailing spaces, but the untrimmed text is what
-                // goes to the service.
                 if (Entry_PassWord.Text.ToString().Trim() != Entry_CPassWord.Text.ToString().Trim())
                 {
                     DisplayAlert("Bravobex Testing", "Enter a Valid Password", "Ok", "Cancel");
                     return;
                 }
-                string Status = DependencyService.Get<ISendSMS>().UpdatePwd("bravobex", UserName.ToString(), Entry_OTP.Text, Entry_PassWord.Text, Entry_CPassWord.Text);
+                string Status = DependencyService.Get<ISendSMS>().UpdatePwd("bravobex", UserName.ToString(), Entry_OTP.Text, Entry_PassWord.Text.ToString().Trim(), Entry_CPassWord.Text.ToString().Trim());
                 // Success is recognised only by this exact reply, ignoring surrounding spaces; any
                 // other reply is shown and the page stays open.
                 if (Status.ToString().Trim()=="Password Updated...")
