@@ -34,7 +34,7 @@ namespace dalrador
 
                 Application.Current.SavePropertiesAsync();
 
-                String SMSSend = DependencyService.Get<ISendSMS>().SMS("SMS_USERNAME", "SMS_PASSWORD", "SMS_SENDER_ID", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is " + "654321");
+                String SMSSend = DependencyService.Get<ISendSMS>().SMS("SMS_USERNAME", "SMS_PASSWORD", "SMS_SENDER_ID", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is " + App.NewOTP());
 
                 if (SMSSend.ToString().Trim() == "SMS message(s) sent")
                 {

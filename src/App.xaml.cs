@@ -1,3 +1,5 @@
+using System;
+using System.Security.Cryptography;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,6 +12,15 @@ namespace dalrador
             InitializeComponent();
 
             MainPage = new NavigationPage(new Login()); 
+        }
+
+        // A new six-digit one-time password from a cryptographic random source, for each SMS.
+        public static string NewOTP()
+        {
+            var Bytes = new byte[4];
+            using (var Random = RandomNumberGenerator.Create())
+                Random.GetBytes(Bytes);
+            return (BitConverter.ToUInt32(Bytes, 0) % 1000000).ToString("D6");
         }
 
         protected override void OnStart()

@@ -26,7 +26,7 @@ namespace dalrador
 				DisplayAlert ("Bravobex Testing", "Invalid Mobile Number...", "Ok", " ");
 				return;
 			}		
-			var Res = DependencyService.Get<ISendSMS>().ForgotSMS("bravobex", "SMS_PASSWORD", "VARUGT", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is 654321");
+			var Res = DependencyService.Get<ISendSMS>().ForgotSMS("bravobex", "SMS_PASSWORD", "VARUGT", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is " + App.NewOTP());
 			DisplayAlert ("Bravobex Testing", Res.ToString ().Trim (), "Ok", " ");
 
 		}

@@ -30,15 +30,15 @@ namespace dalrador.Tests
 
         static string Source([CallerFilePath] string Path = "") => Path;
 
-        // The first group of the last printed line that matches, waiting for one to come.
-        public string Last(string Pattern)
+        // The first group of the last printed line that matches, waiting for Count of them to come.
+        public string Last(string Pattern, int Count = 1)
         {
             for (var Waited = Stopwatch.StartNew(); Waited.Elapsed.TotalMinutes < 3; Thread.Sleep(50))
                 lock (Printed)
                 {
-                    var Found = Printed.Select(Line => Regex.Match(Line, Pattern)).LastOrDefault(Match => Match.Success);
-                    if (Found != null)
-                        return Found.Groups[1].Value;
+                    var Found = Printed.Select(Line => Regex.Match(Line, Pattern)).Where(Match => Match.Success).ToList();
+                    if (Found.Count >= Count)
+                        return Found.Last().Groups[1].Value;
                 }
             throw new TimeoutException(Pattern);
         }
@@ -69,7 +69,8 @@ namespace dalrador.Tests
 
         string Title => ((NavigationPage)App.MainPage).CurrentPage.Title.Replace("Bravobex Testing - ", "");
 
-        string OTP(string Mobile) => Service.Last($@"SMS to {Mobile}: .*?(\d+)$");
+        // The OTP in the Count-th SMS to Mobile.
+        string OTP(string Mobile, int Count = 1) => Service.Last($@"SMS to {Mobile}: .*?(\d+)$", Count);
 
         static string NewMobile() => "98765" + Interlocked.Increment(ref Mobiles).ToString("D5");
 
@@ -87,8 +88,9 @@ namespace dalrador.Tests
             return Mobile;
         }
 
+        // Each new user gets a one-time password of their own.
         [Fact]
-        public void NewUserActivatesAndSetsThePassWord() => Register();
+        public void NewUserActivatesAndSetsThePassWord() => Assert.NotEqual(OTP(Register()), OTP(Register()));
 
         [Fact]
         public void SignInGetsResultsAndLogsOut()
@@ -111,7 +113,10 @@ namespace dalrador.Tests
             var Mobile = Register();
             Type("Mobile=" + Mobile, "Forgot Password");
             Assert.Equal("SMS message(s) sent", Alerts.Last());
-            Type("PassWord=" + OTP(Mobile), "Sign In");
+            var First = OTP(Mobile, 2);
+            Type("Forgot Password");
+            Assert.NotEqual(First, OTP(Mobile, 3));
+            Type("PassWord=" + OTP(Mobile, 3), "Sign In");
             Assert.Equal("Testing Results", Title);
         }
 
