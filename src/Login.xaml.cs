@@ -26,8 +26,15 @@ namespace dalrador
 				DisplayAlert ("Bravobex Testing", "Invalid Mobile Number...", "Ok", " ");
 				return;
 			}		
-			var Res = DependencyService.Get<ISendSMS>().ForgotSMS("bravobex", "SMS_PASSWORD", "VARUGT", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is " + App.NewOTP());
-			DisplayAlert ("Bravobex Testing", Res.ToString ().Trim (), "Ok", " ");
+			try
+			{
+				var Res = DependencyService.Get<ISendSMS>().ForgotSMS("bravobex", "SMS_PASSWORD", "VARUGT", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is " + App.NewOTP());
+				DisplayAlert ("Bravobex Testing", Res.ToString ().Trim (), "Ok", " ");
+			}
+			catch (Exception EX)
+			{
+				DisplayAlert ("Bravobex Testing", EX.Message, "Ok", " ");
+			}
 
 		}
 		void Proc_SignIn(Object sender, EventArgs e)
@@ -35,18 +42,25 @@ namespace dalrador
 			if (!Application.Current.Properties.ContainsKey("Usr")) {
 				Application.Current.Properties ["Usr"] = 0;
 			} 
-			if (DependencyService.Get<ISendSMS>().ValidUsr("bravobex",Entry_Mobile.Text.Trim(), Entry_PassWord.Text.Trim()).ToString().Trim() == "Done") 
+			try
 			{
-				Application.Current.Properties ["Usr"] = Entry_Mobile.Text.Trim(); 
+				if (DependencyService.Get<ISendSMS>().ValidUsr("bravobex",Entry_Mobile.Text.Trim(), Entry_PassWord.Text.Trim()).ToString().Trim() == "Done") 
+				{
+					Application.Current.Properties ["Usr"] = Entry_Mobile.Text.Trim(); 
 				
-				Application.Current.SavePropertiesAsync();
+					Application.Current.SavePropertiesAsync();
 
-				TestingResult TestPage = new TestingResult ();
-				Navigation.PushAsync (TestPage);
-			} 
-			else 
+					TestingResult TestPage = new TestingResult ();
+					Navigation.PushAsync (TestPage);
+				} 
+				else 
+				{
+					DisplayAlert ("Bravobex Testing", "InValid User...", "OK");
+				}
+			}
+			catch (Exception EX)
 			{
-				DisplayAlert ("Bravobex Testing", "InValid User...", "OK");
+				DisplayAlert ("Bravobex Testing", EX.Message, "OK");
 			}
 		}
 		void Proc_NewUser(Object sender, EventArgs e)

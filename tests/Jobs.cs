@@ -143,5 +143,22 @@ namespace dalrador.Tests
             Type("Confirm PassWord=secret", "Update PassWord");
             Assert.Equal(new[] { "Invalid OTP...", "Validate User" }, new[] { Alerts.Last(), Title });
         }
+
+        // Sign In and Forgot Password show the error of a service they can't reach.
+        [Fact]
+        public void AnUnreachableServiceIsShown()
+        {
+            var Url = Environment.GetEnvironmentVariable("SENDSMS_URL");
+            Environment.SetEnvironmentVariable("SENDSMS_URL", "http://localhost:1/");
+            try
+            {
+                Type("Mobile=" + NewMobile(), "PassWord=secret", "Sign In", "Forgot Password");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SENDSMS_URL", Url);
+            }
+            Assert.Equal(2, Alerts.Count(Alert => Alert.Contains("localhost:1")));
+        }
     }
 }
