@@ -48,9 +48,9 @@ namespace dalrador
                     Navigation.PopToRootAsync();
                 }
             }
-            catch
+            catch (Exception EX)
             {
-                DisplayAlert("OTP Send", "Your Mobile Number is Already Registered...", "Ok", " ");
+                DisplayAlert("OTP Send", EX.Message, "Ok", " ");
                 Navigation.PopToRootAsync();
             }
 

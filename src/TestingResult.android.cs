@@ -61,9 +61,9 @@ namespace dalrador
                 lbl.SetBinding(Label.TextProperty, "Result");
                 lbl.BindingContext = new { Result = Results.ToString().Trim(), };
             }
-            catch
+            catch (Exception EX)
             {
-
+                DisplayAlert("Bravobex Testing", EX.Message, "Ok", " ");
             }
         }
     }
