@@ -115,8 +115,9 @@ namespace dalrador.Tests
             Assert.Equal("SMS message(s) sent", Alerts.Last());
             var First = OTP(Mobile, 2);
             Type("Forgot Password");
-            Assert.NotEqual(First, OTP(Mobile, 3));
-            Type("PassWord=" + OTP(Mobile, 3), "Sign In");
+            var Second = OTP(Mobile, 3);
+            Assert.NotEqual(First, Second);
+            Type("PassWord=" + Second, "Sign In");
             Assert.Equal("Testing Results", Title);
         }
 
