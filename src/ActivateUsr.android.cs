@@ -36,9 +36,9 @@ namespace dalrador
 
                 String SMSSend = DependencyService.Get<ISendSMS>().SMS("SMS_USERNAME", "SMS_PASSWORD", "SMS_SENDER_ID", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is " + App.NewOTP());
 
-                if (SMSSend.ToString().Trim() == "SMS message(s) sent")
+                if (SMSSend.Trim() == "SMS message(s) sent")
                 {
-                    DisplayAlert("OTP Send", SMSSend.ToString(), "Ok", " ");
+                    DisplayAlert("OTP Send", SMSSend, "Ok", " ");
                     ValidateUsr obj = new ValidateUsr();
                     Navigation.PushAsync(obj);
                 }

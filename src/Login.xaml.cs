@@ -29,7 +29,7 @@ namespace dalrador
 			try
 			{
 				var Res = DependencyService.Get<ISendSMS>().ForgotSMS("bravobex", "SMS_PASSWORD", "VARUGT", Entry_Mobile.Text, "Your One time Password for Bravobex Testing is " + App.NewOTP());
-				DisplayAlert ("Bravobex Testing", Res.ToString ().Trim (), "Ok", " ");
+				DisplayAlert ("Bravobex Testing", Res.Trim (), "Ok", " ");
 			}
 			catch (Exception EX)
 			{
@@ -44,7 +44,7 @@ namespace dalrador
 			} 
 			try
 			{
-				if (DependencyService.Get<ISendSMS>().ValidUsr("bravobex",Entry_Mobile.Text.Trim(), Entry_PassWord.Text.Trim()).ToString().Trim() == "Done") 
+				if (DependencyService.Get<ISendSMS>().ValidUsr("bravobex",Entry_Mobile.Text.Trim(), Entry_PassWord.Text.Trim()).Trim() == "Done") 
 				{
 					Application.Current.Properties ["Usr"] = Entry_Mobile.Text.Trim(); 
 				

@@ -33,13 +33,13 @@ namespace dalrador
                 int Tno;
 
 
-                for (int I = 0; I < Entry_TokenNo.Text.ToString().Trim().Length; I++)
+                for (int I = 0; I < Entry_TokenNo.Text.Trim().Length; I++)
                 {
-                    if (int.TryParse(Entry_TokenNo.Text.ToString().Substring(I, 1), out Tno))
+                    if (int.TryParse(Entry_TokenNo.Text.Substring(I, 1), out Tno))
                     {
-                        Result = Entry_TokenNo.Text.ToString().Substring(0, I);
-                        TokenNumber = Entry_TokenNo.Text.ToString().Substring(I, Entry_TokenNo.Text.ToString().Length - I);
-                        I = Entry_TokenNo.Text.ToString().Trim().Length;
+                        Result = Entry_TokenNo.Text.Substring(0, I);
+                        TokenNumber = Entry_TokenNo.Text.Substring(I, Entry_TokenNo.Text.Length - I);
+                        I = Entry_TokenNo.Text.Trim().Length;
                     }
 
                 }
@@ -52,14 +52,14 @@ namespace dalrador
                     MobileNo = Application.Current.Properties["Usr"] as string;
                 }
 
-                string Results = DependencyService.Get<ISendSMS>().OTPResult("SMS_USERNAME", MobileNo.ToString(), Result.ToString(), TokenNumber.ToString());
+                string Results = DependencyService.Get<ISendSMS>().OTPResult("SMS_USERNAME", MobileNo.ToString(), Result, TokenNumber);
 
 
-                DisplayAlert("Bravobex Testing", Results.ToString(), "Ok", " ");
+                DisplayAlert("Bravobex Testing", Results, "Ok", " ");
 
                 Label lbl = new Label();
                 lbl.SetBinding(Label.TextProperty, "Result");
-                lbl.BindingContext = new { Result = Results.ToString().Trim(), };
+                lbl.BindingContext = new { Result = Results.Trim(), };
             }
             catch (Exception EX)
             {

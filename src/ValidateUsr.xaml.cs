@@ -24,22 +24,22 @@ namespace dalrador
                 {
                     UserName = Application.Current.Properties["Usr"] as string;
                 }
-                if (Entry_PassWord.Text.ToString().Trim() != Entry_CPassWord.Text.ToString().Trim())
+                if (Entry_PassWord.Text.Trim() != Entry_CPassWord.Text.Trim())
                 {
                     DisplayAlert("Bravobex Testing", "Enter a Valid Password", "Ok", "Cancel");
                     return;
                 }
-                string Status = DependencyService.Get<ISendSMS>().UpdatePwd("bravobex", UserName.ToString(), Entry_OTP.Text, Entry_PassWord.Text.ToString().Trim(), Entry_CPassWord.Text.ToString().Trim());
+                string Status = DependencyService.Get<ISendSMS>().UpdatePwd("bravobex", UserName.ToString(), Entry_OTP.Text, Entry_PassWord.Text.Trim(), Entry_CPassWord.Text.Trim());
                 // Success is recognised only by this exact reply, ignoring surrounding spaces; any
                 // other reply is shown and the page stays open.
-                if (Status.ToString().Trim()=="Password Updated...")
+                if (Status.Trim()=="Password Updated...")
                 {
-                    DisplayAlert("Bravobex Testing", Status.ToString(),"Ok", " ");
+                    DisplayAlert("Bravobex Testing", Status,"Ok", " ");
                     Navigation.PopToRootAsync();
                 }
                 else
                 {
-                    DisplayAlert("Bravobex Testing", Status.ToString(), "Ok", " ");
+                    DisplayAlert("Bravobex Testing", Status, "Ok", " ");
                 }
             }
             catch (Exception EX)
