@@ -39,8 +39,7 @@ namespace dalrador
                 if (SMSSend.Trim() == "SMS message(s) sent")
                 {
                     DisplayAlert("OTP Send", SMSSend, "Ok", " ");
-                    ValidateUsr obj = new ValidateUsr();
-                    Navigation.PushAsync(obj);
+                    Navigation.PushAsync(new ValidateUsr());
                 }
                 else
                 {

@@ -50,8 +50,7 @@ namespace dalrador
 				
 					Application.Current.SavePropertiesAsync();
 
-					TestingResult TestPage = new TestingResult ();
-					Navigation.PushAsync (TestPage);
+					Navigation.PushAsync (new TestingResult ());
 				} 
 				else 
 				{
@@ -65,8 +64,7 @@ namespace dalrador
 		}
 		void Proc_NewUser(Object sender, EventArgs e)
 		{
-			ActivateUsr ActUsr = new ActivateUsr();
-			Navigation.PushAsync (ActUsr);
+			Navigation.PushAsync (new ActivateUsr ());
 
 		}
 	}

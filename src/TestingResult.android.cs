@@ -30,12 +30,10 @@ namespace dalrador
 
                 string TokenNumber = "0";
 
-                int Tno;
-
 
                 for (int I = 0; I < Entry_TokenNo.Text.Trim().Length; I++)
                 {
-                    if (int.TryParse(Entry_TokenNo.Text.Substring(I, 1), out Tno))
+                    if (int.TryParse(Entry_TokenNo.Text.Substring(I, 1), out _))
                     {
                         Result = Entry_TokenNo.Text.Substring(0, I);
                         TokenNumber = Entry_TokenNo.Text.Substring(I, Entry_TokenNo.Text.Length - I);
